@@ -32,9 +32,11 @@ namespace FEZCobraWindowAPP.Tests
 			thread.SetApartmentState(ApartmentState.STA);
 			thread.IsBackground = true;
 			thread.Start();
-			WaitFor(() => window != null && window.ActualWidth > 0 && ((Panel)window.Child).Children.Cast<Rectangle>().All(r => r.Fill != null));
-			right = (Rectangle)((Panel)window.Child).Children[0];
-			left = (Rectangle)((Panel)window.Child).Children[1];
+			WaitFor(() => window != null && window.ActualWidth > 0);
+			Panel panel = (Panel)window.Child;
+			right = (Rectangle)panel.Children[0];
+			left = (Rectangle)panel.Children[1];
+			WaitFor(() => right.Fill != null && left.Fill != null);
 			return window;
 		}
 
