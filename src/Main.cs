@@ -57,6 +57,12 @@ namespace FEZCobraWindowAPP
 		{
 			if (device.TYPE == USBH_DeviceType.Serial_FTDI)
 			{
+				// A device plugged in again replaces the one before it
+				if (serialPortTimer != null)
+				{
+					serialPortTimer.Stop();
+					serialPort.Close();
+				}
 				serialPort = new USBH_SerialUSB(device, 9600, Parity.None, 8, StopBits.One);
 				// -1 makes every read wait until a byte arrives, so each tick blocks the
 				// dispatcher until a full packet has been received.
@@ -109,13 +115,13 @@ namespace FEZCobraWindowAPP
 			// Wait for Data Start
 			isReadBreakFlag = false;
 			// Hunts for the two-byte header A5 5A. An A5 followed by any other byte restarts the
-			// search from the next byte.
+			// search at that byte, so A5 A5 5A still gives a header.
 			do
 			{
-				do
+				while (buf[0] != 0xA5)
 				{
 					serialPort.Read(buf, 0, 1);
-				} while (buf[0] != 0xA5);
+				}
 				serialPort.Read(buf, 0, 1);
 				isReadBreakFlag = (buf[0] == 0x5A) ? true : false;
 			} while (!isReadBreakFlag);

@@ -62,6 +62,11 @@ namespace GHIElectronics.NETMF.USBHost
 			stream = new FileStream(device.port, FileMode.Open, FileAccess.Read, FileShare.ReadWrite, 1);
 		}
 
+		public void Close()
+		{
+			stream.Close();
+		}
+
 		// Waits until at least one byte is there, as the board does with ReadTimeout -1:
 		// at the end of a file, until more is appended
 		public int Read(byte[] buffer, int offset, int count)
