@@ -105,7 +105,7 @@ namespace FEZCobraWindowAPP
 		{
 			byte[] buf = new byte[0x1F + 1];
 			bool isReadBreakFlag;
-			int checkSum, checkSumRead, dataLength;
+			int checkSum, org, dataLength;
 			int[] components = new int[2];
 			
 			// The timer stays stopped while this handler blocks on reads, so no second tick can
@@ -143,7 +143,7 @@ namespace FEZCobraWindowAPP
 			}
 			
 			// Get Data
-			checkSumRead = buf[0];
+			org = buf[0];
 			// Bytes 5 to 8 form a big-endian sender ID, for example 00 1A 43 39 gives 0x1A4339.
 			int fromCEID = (buf[5] << 24) | (buf[6] << 16) | (buf[7] << 8) | buf[8];
 			int ctrlCode = (buf[9] >> 4) & 0x01;
@@ -160,7 +160,7 @@ namespace FEZCobraWindowAPP
 			// Only the low 8 bits of the running sum are compared with the trailing byte.
 			if (buf[0] == checkSum)
 			{
-				if (checkSumRead == 5 && fromCEID == 0x1A4339 && ctrlCode == 0x01)
+				if (org == 5 && fromCEID == 0x1A4339 && ctrlCode == 0x01)
 				{
 					for (int i = 0; i < 2; i++)
 					{
